@@ -23,4 +23,14 @@ namespace ClearQuestOleServer
         [return: MarshalAs(UnmanagedType.IDispatch)]
         object item([MarshalAsAttribute(UnmanagedType.Struct)] ref object Index);
     }
+
+    /// <summary>
+    /// Coclass interface of OAdSchemaRevsClass: the members of IOAdSchemaRevs, under its IID.
+    /// </summary>
+    [ComImport]
+    [Guid("E79F83DC-D096-11D1-B37A-00A0C9851B52")]
+    [CoClass(typeof(OAdSchemaRevsClass))]
+    public interface OAdSchemaRevs : IOAdSchemaRevs
+    {
+    }
 }

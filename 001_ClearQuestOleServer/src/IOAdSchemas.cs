@@ -21,4 +21,14 @@ namespace ClearQuestOleServer
         [return: MarshalAs(UnmanagedType.IDispatch)]
         object item([MarshalAsAttribute(UnmanagedType.Struct)] ref object Index);
     }
+
+    /// <summary>
+    /// Coclass interface of OAdSchemasClass: the members of IOAdSchemas, under its IID.
+    /// </summary>
+    [ComImport]
+    [Guid("E79F83D6-D096-11D1-B37A-00A0C9851B52")]
+    [CoClass(typeof(OAdSchemasClass))]
+    public interface OAdSchemas : IOAdSchemas
+    {
+    }
 }

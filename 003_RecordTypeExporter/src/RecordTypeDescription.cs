@@ -546,7 +546,7 @@ namespace RecordTypeExporter
 			DataTable oldEntityStates, oldEntityFlows;
 			try
 			{
-				// OldEntityDef must not be null, even in Add mode. A null set throws here and is
+				// OldEntityDef must not be null, even in CreateNew mode. A null set throws here and is
 				// reported as ErrorGetStates.
 				oldEntityStates = OldEntityDef.Tables["State"];
 				oldEntityFlows = OldEntityDef.Tables["Flow"];
@@ -580,7 +580,7 @@ namespace RecordTypeExporter
 				tbl.Columns.Add("NewName", typeof(string));
 
 				//---Удаление и изменение состояний
-				if (Mode != ExportMode.Add)
+				if (Mode != ExportMode.CreateNew)
 				{
 					//---Получаем начальное состояние из старого описания
 					if (Mode == ExportMode.ModifyExist)
@@ -741,7 +741,7 @@ namespace RecordTypeExporter
 				}
 
 				//---Удаление и изменение связей с именами
-				if (Mode != ExportMode.Add)
+				if (Mode != ExportMode.CreateNew)
 				{
 					//---Получаем начальное состояние из старого описания (для случая с экспорта разницы)
 					drOldInitFlow = oldEntityFlows.Select(string.Format("EntityName='{0}' and FromState='Initial State'", EntityName))[0];
@@ -994,11 +994,11 @@ namespace RecordTypeExporter
 				sw = new StreamWriter(writes,System.Text.Encoding.GetEncoding(encodingName));
 				sw.WriteLine("VERSION 22");
 				sw.WriteLine("SOURCE \"Exported by " + exporterName + " on " + System.DateTime.Now.ToLongDateString() + " " + System.DateTime.Now.ToLongTimeString() + "\"");
-				// Only Add mode passes the database table name. In modify mode that argument is
+				// Only CreateNew mode passes the database table name. In modify mode that argument is
 				// empty.
-				sw.WriteLine((Mode == ExportMode.Add?"ADD":"MOD") + " entitydef  ( \"" + EntityDefName + "\", \"\", " + (Mode == ExportMode.Add?EntityDefDBName:"") + " , REQ_ENTITY , USER_OWNED_ENTITY , FALSE , \"\", \"\", FALSE )");
+				sw.WriteLine((Mode == ExportMode.CreateNew?"ADD":"MOD") + " entitydef  ( \"" + EntityDefName + "\", \"\", " + (Mode == ExportMode.CreateNew?EntityDefDBName:"") + " , REQ_ENTITY , USER_OWNED_ENTITY , FALSE , \"\", \"\", FALSE )");
 				//---Добавление типовых полей и действия импорт
-				if (Mode == ExportMode.Add)
+				if (Mode == ExportMode.CreateNew)
 				{
 					sw.WriteLine("ADD fielddef  ( \"" + EntityDefName + "\", \"dbid\", \"\", dbid , DBID , \"\", DBID_FIELD , \"\", \"\", 0 , OPEN_CHOICE , CALC_IN_PREPARE , \"\", FALSE , \"\", READONLY , FALSE , FALSE )");
 					sw.WriteLine("ADD fielddef  ( \"" + EntityDefName + "\", \"is_active\", \"\", is_active , INT , \"\", IS_ACTIVE_FIELD , \"\", \"\", 0 , OPEN_CHOICE , CALC_IN_PREPARE , \"\", FALSE , \"\", READONLY , FALSE , FALSE )");

@@ -1,0 +1,71 @@
+namespace StateMachine2UML.Properties {
+    /// <summary>
+    ///Класс ресурса со строгой типизацией для поиска локализованных строк и т.д.
+    /// </summary>
+    // Этот класс создан автоматически классом StronglyTypedResourceBuilder
+    // с помощью такого средства, как ResGen или Visual Studio.
+    // Чтобы добавить или убрать член, измените ваш
+    // файл ResX и повторно запустите ResGen с параметром /str или перестройте свой VS-проект.
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    internal class Resources {
+        private static global::System.Resources.ResourceManager resourceMan;
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        internal Resources() {
+        }
+
+        /// <summary>
+        ///Возвращает кэшированный экземпляр ResourceManager, использованный этим классом.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("StateMachine2UML.Properties.Resources", typeof(Resources).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+
+        /// <summary>
+        ///   Переопределяет свойство CurrentUICulture текущего потока для всех
+        ///   обращений к ресурсу с помощью этого класса ресурса со строгой типизацией.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+        
+        internal static string ExportToVISIO_part1 {
+            get {
+                return ResourceManager.GetString("ExportToVISIO_part1", resourceCulture);
+            }
+        }
+        
+        internal static string ExportToVISIO_pagesheet {
+            get {
+                return ResourceManager.GetString("ExportToVISIO_pagesheet", resourceCulture);
+            }
+        }
+        
+        internal static string ExportToVISIO_WaterMark {
+            get {
+                return ResourceManager.GetString("ExportToVISIO_WaterMark", resourceCulture);
+            }
+        }
+        
+        internal static string ExportToVISIO_part2 {
+            get {
+                return ResourceManager.GetString("ExportToVISIO_part2", resourceCulture);
+            }
+        }
+    }
+}
