@@ -142,10 +142,17 @@ namespace GarvoTro
       }
       finally
       {
-        if (r != null)
-          r.Close();
-        if (cs != null)
-          cs.Close();
+        try
+        {
+          if (r != null)
+            r.Close();
+          if (cs != null)
+            cs.Close();
+        }
+        catch
+        {
+          // Closing a CryptoStream over data that did not decrypt throws again: the refusal stands.
+        }
         if (fileStream != null)
           fileStream.Close();
 
