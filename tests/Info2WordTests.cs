@@ -95,13 +95,14 @@ namespace Tests
             string file = Path.Combine(Paths.NewTempFolder(), "template.xml");
             File.WriteAllText(file, "<?xml version=\"1.0\"?><?mso-application progid=\"Word.Document\"?>"
                 + "<w:wordDocument xmlns:w=\"http://schemas.microsoft.com/office/word/2003/wordml\">"
-                + "<w:styles><w:style w:type=\"paragraph\" w:styleId=\"CorpStyle42\"><w:name w:val=\"Corp\"/></w:style></w:styles>"
+                + "<w:styles><w:style w:type=\"paragraph\" w:styleId=\"CorpStyle42\"><w:name w:val=\"heading 1\"/></w:style></w:styles>"
                 + "<w:body><w:p><w:r><w:t>Template text</w:t></w:r></w:p><w:sectPr/></w:body></w:wordDocument>");
             StateMachine2UMLExporter e = Filled();
             Assert.True(e.WriteSchemaInfo(file, InfoFormat.WordTemplate, new EntityImage[0], Titles()), e.LastError);
             string text = File.ReadAllText(file);
-            foreach (string t in new[] { "CorpStyle42", "Template text", "CH-Fields", "Heading1" })
+            foreach (string t in new[] { "w:styleId=\"CorpStyle42\"", "w:val=\"CorpStyle42\"", "Template text", "CH-Fields", "Heading2" })
                 Assert.Contains(t, text);
+            Assert.DoesNotContain("Heading1", text);
             Assert.True(text.IndexOf("CH-Fields") < text.IndexOf("<w:sectPr"));
             Assert.True(e.ReadDescriptions(file), e.LastError);
             Assert.Equal(2, e.FieldsDescription.SchemaVersion);

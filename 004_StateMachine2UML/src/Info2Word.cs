@@ -38,6 +38,10 @@ internal class Info2Word
 	private XmlElement body;
 	private XmlNode anchor;
 	private int pictureId;
+	/// <summary>
+	/// Идентификаторы стилей документа по идентификаторам собственных стилей.
+	/// </summary>
+	private Dictionary<string, string> styleIds;
 
 
 	/// <summary>
@@ -136,18 +140,28 @@ internal class Info2Word
 		for (int i = 1; i <= 3; i++)
 			defs += string.Format("<w:style w:type='paragraph' w:styleId='Heading{0}'>"
 				+ "<w:name w:val='heading {0}'/><w:basedOn w:val='Normal'/><w:next w:val='Normal'/>"
-				+ "<w:pPr><w:pStyle w:val='Heading{0}'/><w:keepNext/><w:spacing w:before='240' w:after='120'/>"
+				+ "<w:pPr><w:keepNext/><w:spacing w:before='240' w:after='120'/>"
 				+ "<w:outlineLvl w:val='{1}'/></w:pPr><w:rPr><w:b/><w:sz w:val='{2}'/></w:rPr></w:style>",
 				i, i - 1, 36 - 4 * i);
 		XmlDocument sd = new XmlDocument();
 		sd.LoadXml("<w:styles xmlns:w='" + WordNS + "'>" + defs + "</w:styles>");
+		// Стиль шаблона с тем же идентификатором или именем (например, "heading 1"
+		// с локализованным идентификатором) используется вместо собственного.
+		styleIds = new Dictionary<string, string>();
 		foreach (XmlElement style in sd.DocumentElement.ChildNodes)
-		{	bool found = false;
+		{	string id = style.GetAttribute("styleId", WordNS);
+			styleIds[id] = null;
 			foreach (XmlNode n in styles.ChildNodes)
-				found |= n is XmlElement
-					&& ((XmlElement)n).GetAttribute("styleId", WordNS) == style.GetAttribute("styleId", WordNS);
-			if (!found)
-				styles.AppendChild(doc.ImportNode(style, true));
+			{	XmlElement name = n is XmlElement ? Find((XmlElement)n, WordNS, "name") : null;
+				if (styleIds[id] == null && name != null
+					&& (((XmlElement)n).GetAttribute("styleId", WordNS) == id
+						|| name.GetAttribute("val", WordNS) == ((XmlElement)style.FirstChild).GetAttribute("val", WordNS)))
+					styleIds[id] = ((XmlElement)n).GetAttribute("styleId", WordNS);
+			}
+			if (styleIds[id] == null)
+			{	styles.AppendChild(doc.ImportNode(style, true));
+				styleIds[id] = id;
+			}
 		}
 
 		WriteSchema();
@@ -556,7 +570,7 @@ internal class Info2Word
 	/// Вставляет заголовок заданного уровня.
 	/// </summary>
 	private void Heading(int Level, string Title)
-	{	Body(P("Heading" + Level, Run(Title == null ? "" : Title)));
+	{	Body(P(styleIds["Heading" + Level], Run(Title == null ? "" : Title)));
 	}
 
 
