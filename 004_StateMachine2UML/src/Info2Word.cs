@@ -56,11 +56,11 @@ internal class Info2Word
 	/// <param name="Resources">Ресурсы с надписями документа.</param>
 	public Info2Word(string SchemaName, SchemaVersionInfo Version, EntityImage[] Images,
 		SaveDocInfo SaveProperties, DataSet DocumentationInfo, ResourceManager Resources)
-	{	schemaName = SchemaName == null ? "" : SchemaName;
-		version = Version == null ? new SchemaVersionInfo(0, "") : Version;
-		images = Images == null ? new EntityImage[0] : Images;
-		props = SaveProperties == null ? new SaveDocInfo() : SaveProperties;
-		info = DocumentationInfo == null ? new DataSet() : DocumentationInfo;
+	{	schemaName = SchemaName;
+		version = Version;
+		images = Images;
+		props = SaveProperties;
+		info = DocumentationInfo;
 		resources = Resources;
 	}
 
@@ -427,7 +427,7 @@ internal class Info2Word
 	/// Возвращает надпись из ресурсов.
 	/// </summary>
 	private string L(string Name)
-	{	string s = resources != null ? resources.GetString(Name) : null;
+	{	string s = resources.GetString(Name);
 		return s != null ? s : Name;
 	}
 
