@@ -163,9 +163,14 @@ namespace Tests
             Assert.DoesNotContain(lines, l => l.StartsWith("DEL actiondef") || l.StartsWith("DEL statedef"));
 
             description = new RecordTypeDescription(Diagram(Defect));
-            Assert.False(ExportAnswering(DialogResult.Cancel, description, OldDefinition(), file));
+            DataSet old = OldDefinition();
+            Assert.False(ExportAnswering(DialogResult.Cancel, description, old, file));
             Assert.EndsWith(Messages.GetString("UserCancel"), description.LastError);
             Assert.False(File.Exists(file));
+
+            Assert.True(ExportAnswering(DialogResult.OK, description, old, file), description.LastError);
+            Assert.Contains("MOD actiondef  ( \"Defect\", \"Close\", \"Finish\", CHANGE_STATE, \"\", \"\", \"Closed\", \"\", 0 )",
+                File.ReadAllLines(file, System.Text.Encoding.GetEncoding("windows-1251")));
         }
 
         [Fact]

@@ -975,7 +975,10 @@ namespace RecordTypeExporter
 			int CreateStatesCount;
 			try
 			{
-				//---Столбец для решения пользователя по переименованным действиям старого описания (используется в GetActions)
+				//---Столбец для решения пользователя по переименованным действиям старого описания (используется в GetActions),
+				//---пустой при каждом вызове: столбец прошлого вызова удаляется
+				if (OldEntityDef.Tables["Flow"].Columns.Contains("ModifyAction"))
+					OldEntityDef.Tables["Flow"].Columns.Remove("ModifyAction");
 				OldEntityDef.Tables["Flow"].Columns.Add("ModifyAction",typeof(string));
 				//---Проверка состояний страницы
 				PageValidated = IsPageValid(PageID);
