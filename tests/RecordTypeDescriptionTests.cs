@@ -102,6 +102,11 @@ namespace Tests
             Assert.Contains("ADD state_legal_action  ( \"Defect\", \"New\", \"Work\")", lines);
             Assert.Contains("ADD state_legal_action  ( \"Defect\", \"Done\", \"Back\")", lines);
             Assert.Equal(2, lines.Count(l => l.Contains("state_legal_action")));
+
+            DataSet diagram = Diagram(Submit + Rest);
+            diagram.Tables["State"].Select("Name='Done'")[0]["Type"] = "Action State";
+            lines = Export(new RecordTypeDescription(diagram), ExportMode.CreateNew, OldDefinition(), file);
+            Assert.Contains("ADD statedef  ( \"Defect\", \"Done\", \"\", 2, \"\", \"\")", lines);
         }
 
         [Theory]

@@ -626,9 +626,8 @@ namespace RecordTypeExporter
 					error = resources.GetString("NoStatesFind");
 					return null;
 				}
-				// Only Type='State' rows are exported as states. Action States pass validation but
-				// get no statedef here.
-				foreach (DataRow row in states.Select(string.Format("PageID='{0}' and Type='State' and Name<>'{1}'",PageID,initState)))
+				// Ordinary and action states are exported as states, as validation checks both.
+				foreach (DataRow row in states.Select(string.Format("PageID='{0}' and (Type='State' or Type='Action State') and Name<>'{1}'",PageID,initState)))
 				{
 					if (Mode != ExportMode.ModifyExist)
 					{
@@ -709,7 +708,7 @@ namespace RecordTypeExporter
 				if (Mode == ExportMode.ModifyExist)
 				{
 					// A single dialog is reused for every candidate rename and disposed after the
-					// loop. If the user cancels, the throw skips Dispose.
+					// loop, or before the throw if the user cancels.
 					frm = new FormError();
 					foreach (DataRow drOldFlows in oldEntityFlows.Select(string.Format("EntityName='{0}' and FromState<>'Initial State'", EntityName)))
 					{
@@ -724,6 +723,7 @@ namespace RecordTypeExporter
 								frm.SetTitle(drOldFlows["Name"].ToString(), rws[0]["Name"].ToString(), drOldFlows["FromState"].ToString(), drOldFlows["ToState"].ToString());
 								if (frm.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
 								{
+									frm.Dispose();
 									throw new Exception(resources.GetString("UserCancel"));
 								}
 								// The choice is stored in the ModifyAction column that
@@ -1091,8 +1091,8 @@ namespace RecordTypeExporter
 				}
 				catch
 				{}
-				//---При ошибке файл удаляется
-				if (error.Length > 0 && File.Exists(FileName))
+				//---При ошибке файл, пересозданный этим вызовом, удаляется
+				if (error.Length > 0 && writes != null && File.Exists(FileName))
 					try
 					{
 						File.Delete(FileName);
