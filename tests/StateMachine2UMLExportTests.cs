@@ -76,6 +76,29 @@ namespace Tests
         }
 
         [Fact]
+        public void StarUMLCountsOnlyTransitionsItWrites()
+        {
+            string schema = Path.Combine(Paths.NewTempFolder(), "task.txt");
+            File.WriteAllText(schema,
+                "ADD entitydef  ( \"Task\", \"\", Task , REQ_ENTITY , USER_OWNED_ENTITY , FALSE , \"\", \"\", FALSE )\n" +
+                "ADD statedef  ( \"Task\", \"New\", \"\", 1, \"\", \"\")\n" +
+                "ADD actiondef  ( \"Task\", \"Submit\", \"\", SUBMIT, \"\", \"\", \"New\", \"\", 0 )\n" +
+                "ADD actiondef  ( \"Task\", \"Drop\", \"\", CHANGE_STATE, \"\", \"\", \"Final State\", \"\", 0 )\n" +
+                "ADD state_legal_action  ( \"Task\", \"New\", \"Drop\")\n");
+            var exporter = new StateMachine2UMLExporter();
+            Assert.True(exporter.FillFromFile(schema, FillPurpose.Export), exporter.LastError);
+            string file = Path.Combine(Paths.NewTempFolder(), "Task.uml");
+            Assert.True(exporter.ExportToFile(file, DocumentType.StarUML, "CQ", "Tracking", "Task"), exporter.LastError);
+            var doc = new XmlDocument();
+            doc.Load(file);
+            var ns = new XmlNamespaceManager(doc.NameTable);
+            ns.AddNamespace("XPD", "http://www.staruml.com");
+            foreach (string list in new[] { "Transitions", "OwnedViews" })
+                Assert.Equal(doc.SelectSingleNode("//XPD:ATTR[@name='#" + list + "']", ns).InnerText,
+                    doc.SelectNodes("//XPD:OBJ[starts-with(@name,'" + list + "[')]", ns).Count.ToString());
+        }
+
+        [Fact]
         public void ExportOfAnUnknownRecordTypeFails()
         {
             var exporter = Sample();
@@ -88,13 +111,14 @@ namespace Tests
         [Fact]
         public void SchemaVersionsAndFieldsAreRead()
         {
-            var exporter = new StateMachine2UMLExporter();
+            var exporter = Sample();
             Assert.Equal(new[] { "1 Initial revision", "2 Opened renamed to Working, Postpone removed" },
                 exporter.GetSchemaVersions(Paths.SampleSchema).Select(v => v.VersionNumber + " " + v.VersionDescription));
             Assert.True(exporter.FillFromFile(Paths.SampleSchema, FillPurpose.HelpTextImport), exporter.LastError);
             Assert.Equal(9, exporter.FieldList.Rows.Count);
             Assert.Equal("Free notes of the developer\nRequired when the defect is resolved",
                 exporter.FieldList.Select("EntityName='Defect' and Name='Notes'")[0]["Description"]);
+            Assert.Equal(new[] { "Defect" }, Rows(exporter.ExportableEntities, r => (string)r["Name"]));
         }
 
         [Fact]

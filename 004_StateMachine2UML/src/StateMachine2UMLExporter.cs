@@ -1270,7 +1270,7 @@ public class StateMachine2UMLExporter
     /// <param name="RecordTypeName">Имя текущей сущности.</param>
     private void ExportUMLViews(StreamWriter FileStream, string RecordTypeName)
     {   DataRow[] rows = StateMachine.Tables["State"].Select("EntityName = '" + RecordTypeName + "'");
-        DataRow[] Transactions = StateMachine.Tables["Flow"].Select("EntityName = '" + RecordTypeName + "'");
+        DataRow[] Transactions = Array.FindAll(StateMachine.Tables["Flow"].Select("EntityName = '" + RecordTypeName + "'"), FlowHasStates);
         FileStream.WriteLine("<XPD:ATTR name=\"#OwnedViews\" type=\"integer\">{0}</XPD:ATTR>",
             (rows.Length + Transactions.Length));
         DataRow row, BeginTransaction, EndTransaction;
@@ -1352,6 +1352,17 @@ public class StateMachine2UMLExporter
 
 
     /// <summary>
+    /// Проверяет, что исходное и целевое состояния перехода есть среди состояний его сущности.
+    /// </summary>
+    /// <param name="Flow">Переход.</param>
+    /// <returns>Возвращает значение true, если оба состояния найдены.</returns>
+    private bool FlowHasStates(DataRow Flow)
+    {   return StateMachine.Tables["State"].Select("ID='" + Flow["FromState"] + "' and EntityName = '" + Flow["EntityName"] + "'").Length != 0
+            && StateMachine.Tables["State"].Select("ID='" + Flow["ToState"] + "' and EntityName = '" + Flow["EntityName"] + "'").Length != 0;
+    }
+
+
+    /// <summary>
     /// Выполняет преобразовнаие строки в понимаемый StarUML формат.
     /// </summary>
     /// <param name="points">Исходная строка.</param>
@@ -1378,7 +1389,7 @@ public class StateMachine2UMLExporter
     /// <param name="FileStream">Выходной поток.</param>
     /// <param name="RecordTypeName">Имя текущей сущности.</param>
     private void ExportUMLFlows(StreamWriter FileStream, string RecordTypeName)
-    {   DataRow[] Flows = StateMachine.Tables["Flow"].Select("EntityName = '" + RecordTypeName + "'");
+    {   DataRow[] Flows = Array.FindAll(StateMachine.Tables["Flow"].Select("EntityName = '" + RecordTypeName + "'"), FlowHasStates);
         FileStream.WriteLine("<XPD:ATTR name=\"#Transitions\" type=\"integer\">{0}</XPD:ATTR>", 
             Flows.Length);
         DataRow SourceState, TargetState, row;
@@ -2233,7 +2244,8 @@ public class StateMachine2UMLExporter
 				return false;
 			// Выполним формирвоание схемы смены состояний
 			foreach(DataRow r in Entity.Rows)
-			{	StateMachine.Tables["Entity"].Rows.Add(r["Name"].ToString());
+			{	if (Purpose == FillPurpose.Export)
+					StateMachine.Tables["Entity"].Rows.Add(r["Name"].ToString());
 				// States are laid out on a grid of 120 by 70 units with a 50 offset. The initial
 				// state takes column 1 of row 0 and the first state moves to column 3, after which
 				// columns step by 2 and wrap: 3 → 0 on the next row, 0 → 2 → 4 → 1 on the next,
@@ -2495,14 +2507,15 @@ public class StateMachine2UMLExporter
 	/// <returns>Возвращает значение false при возникновении ошибки и значение true
 	/// при успешном завершении.</returns>
 	public bool ReadDescriptions(string FileName)
-	{	try
+	{	XmlReader reader = null;
+		try
 		{	// Создание перечня описаний полей.
 			DataTable table = new DataTable("FieldsDescription");
 			table.Columns.Add("EntityName");
 			table.Columns.Add("FieldName");
 			table.Columns.Add("Description");
 
-			XmlReader reader = XmlReader.Create(FileName);
+			reader = XmlReader.Create(FileName);
 			XmlDocument document = new XmlDocument();
 
 			string schemaName = "";
@@ -2572,6 +2585,10 @@ public class StateMachine2UMLExporter
 		catch(Exception e)
 		{	error = e.Message;
 			return false;
+		}
+		finally
+		{	if (reader != null)
+				reader.Close();
 		}
 		return true;
 	}
