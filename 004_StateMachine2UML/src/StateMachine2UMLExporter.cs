@@ -1032,16 +1032,16 @@ public class StateMachine2UMLExporter
         Point first = new Point(), second = new Point();
         foreach(DataRow row in StateMachine.Tables["Flow"].Select("EntityName = '" + RecordTypeName + "'"))
         {   row["ShapeID"] = counter;
-            DataRow[] BeginTransaction = StateMachine.Tables["State"].Select("ID='" + row["FromState"] + "' and EntityName = '" 
+            DataRow[] found = StateMachine.Tables["State"].Select("ID='" + row["FromState"] + "' and EntityName = '" 
                 + RecordTypeName + "'");
-            if (BeginTransaction.Length == 0)
+            if (found.Length == 0)
                 continue;
-            DataRow bs = BeginTransaction[0];
-            BeginTransaction = StateMachine.Tables["State"].Select("ID='" + row["ToState"] + "' and EntityName = '" 
+            DataRow bs = found[0];
+            found = StateMachine.Tables["State"].Select("ID='" + row["ToState"] + "' and EntityName = '" 
                 + RecordTypeName + "'");
-            if (BeginTransaction.Length == 0)
+            if (found.Length == 0)
                 continue;
-            DataRow es = BeginTransaction[0];
+            DataRow es = found[0];
             string[] points = row["Points"].ToString().Split('\n');
             ConnectionCell beginCell, endCell;
             // Without at least two stored points the connector runs between shape centres, and its
@@ -1139,20 +1139,20 @@ public class StateMachine2UMLExporter
     /// <param name="RecordTypeName">Имя текущей сущности.</param>
     private void ExportVisioConnections(StreamWriter FileStream, string RecordTypeName)
     {   FileStream.WriteLine("<Connects>");
-        DataRow[] BeginTransaction;
+        DataRow[] found;
         DataRow bs, es;
 
         foreach (DataRow row in StateMachine.Tables["Flow"].Select("EntityName = '" + RecordTypeName + "'"))
-        {   BeginTransaction = StateMachine.Tables["State"].Select("ID='" + row["FromState"] + "' and EntityName = '" 
+        {   found = StateMachine.Tables["State"].Select("ID='" + row["FromState"] + "' and EntityName = '" 
                 + RecordTypeName + "'");
-            if (BeginTransaction.Length == 0)
+            if (found.Length == 0)
                 continue;
-            bs = BeginTransaction[0];
-            BeginTransaction = StateMachine.Tables["State"].Select("ID='" + row["ToState"] + "' and EntityName = '" 
+            bs = found[0];
+            found = StateMachine.Tables["State"].Select("ID='" + row["ToState"] + "' and EntityName = '" 
                 + RecordTypeName + "'");
-            if (BeginTransaction.Length == 0)
+            if (found.Length == 0)
                 continue;
-            es = BeginTransaction[0];
+            es = found[0];
 
             FileStream.WriteLine(
             "<Connect FromSheet='{0}' FromCell='BeginX' ToSheet='{1}' ToCell='Connections.X{2}'/>",
@@ -1270,10 +1270,10 @@ public class StateMachine2UMLExporter
     /// <param name="RecordTypeName">Имя текущей сущности.</param>
     private void ExportUMLViews(StreamWriter FileStream, string RecordTypeName)
     {   DataRow[] rows = StateMachine.Tables["State"].Select("EntityName = '" + RecordTypeName + "'");
-        DataRow[] Transactions = Array.FindAll(StateMachine.Tables["Flow"].Select("EntityName = '" + RecordTypeName + "'"), FlowHasStates);
+        DataRow[] Flows = Array.FindAll(StateMachine.Tables["Flow"].Select("EntityName = '" + RecordTypeName + "'"), FlowHasStates);
         FileStream.WriteLine("<XPD:ATTR name=\"#OwnedViews\" type=\"integer\">{0}</XPD:ATTR>",
-            (rows.Length + Transactions.Length));
-        DataRow row, BeginTransaction, EndTransaction;
+            (rows.Length + Flows.Length));
+        DataRow row, SourceState, TargetState;
         DataRow[] found;
         string type;
         for (int i = 0; i < rows.Length; i++)
@@ -1312,18 +1312,18 @@ public class StateMachine2UMLExporter
             }
             FileStream.WriteLine("</XPD:OBJ>");
         }
-        for (int i = 0; i < Transactions.Length; i++)
-        {   row = Transactions[i];
+        for (int i = 0; i < Flows.Length; i++)
+        {   row = Flows[i];
             found = StateMachine.Tables["State"].Select("ID='" + row["FromState"] + "' and EntityName = '" 
                 + RecordTypeName + "'");
             if (found.Length == 0)
                 continue;
-            BeginTransaction = found[0];
+            SourceState = found[0];
             found = StateMachine.Tables["State"].Select("ID='" + row["ToState"] + "' and EntityName = '" 
                 + RecordTypeName + "'");
             if (found.Length == 0)
                 continue;
-            EndTransaction = found[0];
+            TargetState = found[0];
             // Flow ShapeIDs are set here and read by ExportUMLFlows, so the views must be written
             // before the transitions.
             row["ShapeID"] = i;
@@ -1334,8 +1334,8 @@ public class StateMachine2UMLExporter
             FileStream.WriteLine("<XPD:ATTR name=\"Points\" type=\"Points\">{0}</XPD:ATTR>", 
                 ToStarUMLPoints(row["Points"].ToString()));
             FileStream.WriteLine("<XPD:REF name=\"Model\">Flow{0}</XPD:REF>", row["ShapeID"]);
-            FileStream.WriteLine("<XPD:REF name=\"Head\">State{0}View</XPD:REF>", EndTransaction["ShapeID"]);
-            FileStream.WriteLine("<XPD:REF name=\"Tail\">State{0}View</XPD:REF>", BeginTransaction["ShapeID"]);
+            FileStream.WriteLine("<XPD:REF name=\"Head\">State{0}View</XPD:REF>", TargetState["ShapeID"]);
+            FileStream.WriteLine("<XPD:REF name=\"Tail\">State{0}View</XPD:REF>", SourceState["ShapeID"]);
             FileStream.WriteLine("<XPD:OBJ name=\"NameLabel\" type=\"EdgeLabelView\" guid=\"Flow{0}NLV\">", 
                 row["ShapeID"]);
             FileStream.WriteLine("<XPD:ATTR name=\"Text\" type=\"string\">{0}</XPD:ATTR>", row["Name"]);
@@ -1395,16 +1395,16 @@ public class StateMachine2UMLExporter
         DataRow SourceState, TargetState, row;
         for (int i = 0; i < Flows.Length; i++)
         {   row = Flows[i];
-            DataRow[] BeginTransaction = StateMachine.Tables["State"].Select("ID='" + row["FromState"] + "' and EntityName = '" 
+            DataRow[] found = StateMachine.Tables["State"].Select("ID='" + row["FromState"] + "' and EntityName = '" 
                 + RecordTypeName + "'");
-            if (BeginTransaction.Length == 0)
+            if (found.Length == 0)
                 continue;
-            SourceState = BeginTransaction[0];
-            BeginTransaction = StateMachine.Tables["State"].Select("ID='" + row["ToState"] + "' and EntityName = '" 
+            SourceState = found[0];
+            found = StateMachine.Tables["State"].Select("ID='" + row["ToState"] + "' and EntityName = '" 
                 + RecordTypeName + "'");
-            if (BeginTransaction.Length == 0)
+            if (found.Length == 0)
                 continue;
-            TargetState = BeginTransaction[0];
+            TargetState = found[0];
 
             FileStream.WriteLine("<XPD:OBJ name=\"Transitions[{0}]\" type=\"UMLTransition\" guid=\"Flow{1}\">",
                 i, row["ShapeID"]);
