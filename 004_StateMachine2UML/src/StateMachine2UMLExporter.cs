@@ -747,21 +747,21 @@ public class StateMachine2UMLExporter
     /// <summary>
     /// Экспортирует информацию в формате Visio 2003 (VDX).
     /// </summary>
-    /// <param name="FileStream">Выходной поток.</param>
+    /// <param name="Writer">Выходной поток.</param>
     /// <param name="RecordTypeName">Имя сущности, для которой экспортируется
     /// набор состояний перехода.</param>
-    private void ExportToVisio2003(StreamWriter FileStream, string RecordTypeName)
-    {   FileStream.WriteLine(Properties.Resources.ExportToVISIO_part1);
-        FileStream.WriteLine("<Page ID='0' NameU='{0}' Name='{0}' ViewScale='0.66145833333333' ViewCenterX='1.0393700787402' ViewCenterY='11.362204724409'>",
+    private void ExportToVisio2003(StreamWriter Writer, string RecordTypeName)
+    {   Writer.WriteLine(Properties.Resources.ExportToVISIO_part1);
+        Writer.WriteLine("<Page ID='0' NameU='{0}' Name='{0}' ViewScale='0.66145833333333' ViewCenterX='1.0393700787402' ViewCenterY='11.362204724409'>",
             RecordTypeName);
-        FileStream.WriteLine(Properties.Resources.ExportToVISIO_pagesheet);
+        Writer.WriteLine(Properties.Resources.ExportToVISIO_pagesheet);
 
-        ExportVisioShapes(FileStream, RecordTypeName);
+        ExportVisioShapes(Writer, RecordTypeName);
 
-        ExportVisioConnections(FileStream, RecordTypeName);
+        ExportVisioConnections(Writer, RecordTypeName);
 
-        FileStream.WriteLine("</Page>");
-        FileStream.WriteLine(Properties.Resources.ExportToVISIO_part2);
+        Writer.WriteLine("</Page>");
+        Writer.WriteLine(Properties.Resources.ExportToVISIO_part2);
     }
 
 
@@ -963,15 +963,15 @@ public class StateMachine2UMLExporter
     /// <summary>
     /// Экспортирует фигуры для Visio.
     /// </summary>
-    /// <param name="FileStream">Выходной поток.</param>
+    /// <param name="Writer">Выходной поток.</param>
     /// <param name="RecordTypeName">Имя текущей сущности.</param>
-    private void ExportVisioShapes(StreamWriter FileStream, string RecordTypeName)
+    private void ExportVisioShapes(StreamWriter Writer, string RecordTypeName)
     {   double scale = 1 / 25.4;
 
         double pageHeight = 11;
-        FileStream.WriteLine("<Shapes>");
+        Writer.WriteLine("<Shapes>");
         // Водяной знак
-        FileStream.WriteLine(Properties.Resources.ExportToVISIO_WaterMark);
+        Writer.WriteLine(Properties.Resources.ExportToVISIO_WaterMark);
         // Состояния (Left, Top - координаты левого верхнего угла)
         int counter = 2;
         int pinX, pinY;
@@ -997,33 +997,33 @@ public class StateMachine2UMLExporter
             }
             pinX = (int)row["Left"] + (int)row["Width"] / 2;
             pinY = (int)row["Top"] + (int)row["Height"] / 2;
-            FileStream.WriteLine("<Shape ID='{0}' NameU='{1}' Type='{2}' Master='{3}'>",
+            Writer.WriteLine("<Shape ID='{0}' NameU='{1}' Type='{2}' Master='{3}'>",
                 counter,
                 row["ID"], 
                 row["Type"].ToString() == "State" ? "Group" : "Shape",
                 NameU);
-            FileStream.WriteLine("<XForm>");
-            FileStream.WriteLine("<PinX>{0}</PinX>", 
+            Writer.WriteLine("<XForm>");
+            Writer.WriteLine("<PinX>{0}</PinX>", 
                 ToMilimeters(pinX, scale));
-            FileStream.WriteLine("<PinY>{0}</PinY>", 
+            Writer.WriteLine("<PinY>{0}</PinY>", 
                 pageHeight - ToMilimeters(pinY, scale));
-            FileStream.WriteLine("<Width Unit='MM' F='Inh'>{0}</Width>", ToMilimeters((int)row["Width"], scale));
-            FileStream.WriteLine("<Height Unit='MM' F='Inh'>{0}</Height>", ToMilimeters((int)row["Height"], scale));
-            FileStream.WriteLine("</XForm>");
+            Writer.WriteLine("<Width Unit='MM' F='Inh'>{0}</Width>", ToMilimeters((int)row["Width"], scale));
+            Writer.WriteLine("<Height Unit='MM' F='Inh'>{0}</Height>", ToMilimeters((int)row["Height"], scale));
+            Writer.WriteLine("</XForm>");
             if (row["Type"].ToString() == "State")
-            {   FileStream.WriteLine("<Shapes>");
-                FileStream.WriteLine("<Shape ID='{0}' Type='Shape' MasterShape='6'/>",
+            {   Writer.WriteLine("<Shapes>");
+                Writer.WriteLine("<Shape ID='{0}' Type='Shape' MasterShape='6'/>",
                     counter + 1);
-                FileStream.WriteLine("<Shape ID='{0}' NameU='Transitions' Name='Transitions' Type='Shape' MasterShape='7'/>",
+                Writer.WriteLine("<Shape ID='{0}' NameU='Transitions' Name='Transitions' Type='Shape' MasterShape='7'/>",
                     counter + 2);
-                FileStream.WriteLine("<Shape ID='{0}' NameU='Name' Name='Name' Type='Shape' MasterShape='8'>",
+                Writer.WriteLine("<Shape ID='{0}' NameU='Name' Name='Name' Type='Shape' MasterShape='8'>",
                     counter + 3);
-                FileStream.WriteLine("<Text>{0}</Text>", row["Name"]);
-                FileStream.WriteLine("</Shape>");
-                FileStream.WriteLine("</Shapes>");
+                Writer.WriteLine("<Text>{0}</Text>", row["Name"]);
+                Writer.WriteLine("</Shape>");
+                Writer.WriteLine("</Shapes>");
                 counter += 3;
             }
-            FileStream.WriteLine("</Shape>");
+            Writer.WriteLine("</Shape>");
             counter++;
         }
 
@@ -1081,64 +1081,64 @@ public class StateMachine2UMLExporter
             }
             row["FromCell"] = GetConnectionPoint(bs["Type"].ToString(), beginCell);
             row["ToCell"] = GetConnectionPoint(es["Type"].ToString(), endCell);
-            FileStream.WriteLine("<Shape ID='{0}' Type='Shape' Master='25'>", counter);
-            FileStream.WriteLine("<XForm>");
-            FileStream.WriteLine("<Width F='GUARD(EndX-BeginX+0.1968503937007874)'/>");
-            FileStream.WriteLine("<Height Unit='MM' F='GUARD(EndY-BeginY+0.1968503937007874)'/>");
-            FileStream.WriteLine("</XForm>");
-            FileStream.WriteLine("<XForm1D>");
-            FileStream.WriteLine("<BeginX Unit='{2}' F='PAR(PNT({0}!Connections.X{1},{0}!Connections.Y{1}))'/>",
+            Writer.WriteLine("<Shape ID='{0}' Type='Shape' Master='25'>", counter);
+            Writer.WriteLine("<XForm>");
+            Writer.WriteLine("<Width F='GUARD(EndX-BeginX+0.1968503937007874)'/>");
+            Writer.WriteLine("<Height Unit='MM' F='GUARD(EndY-BeginY+0.1968503937007874)'/>");
+            Writer.WriteLine("</XForm>");
+            Writer.WriteLine("<XForm1D>");
+            Writer.WriteLine("<BeginX Unit='{2}' F='PAR(PNT({0}!Connections.X{1},{0}!Connections.Y{1}))'/>",
                 row["FromState"],
                 row["FromCell"],
                 bs["Type"].ToString() == "State" ? "IN" : "MM");
-            FileStream.WriteLine("<BeginY Unit='MM' F='PAR(PNT({0}!Connections.X{1},{0}!Connections.Y{1}))'/>",
+            Writer.WriteLine("<BeginY Unit='MM' F='PAR(PNT({0}!Connections.X{1},{0}!Connections.Y{1}))'/>",
                 row["FromState"],
                 row["FromCell"]);
-            FileStream.WriteLine("<EndX Unit='{2}' F='PAR(PNT({0}!Connections.X{1},{0}!Connections.Y{1}))'/>",
+            Writer.WriteLine("<EndX Unit='{2}' F='PAR(PNT({0}!Connections.X{1},{0}!Connections.Y{1}))'/>",
                 row["ToState"],
                 row["ToCell"],
                 es["Type"].ToString() == "State" ? "IN" : "MM");
-            FileStream.WriteLine("<EndY Unit='MM' F='PAR(PNT({0}!Connections.X{1},{0}!Connections.Y{1}))'/>",
+            Writer.WriteLine("<EndY Unit='MM' F='PAR(PNT({0}!Connections.X{1},{0}!Connections.Y{1}))'/>",
                 row["ToState"],
                 row["ToCell"]);
-            FileStream.WriteLine("</XForm1D>");
-            FileStream.WriteLine("<Geom IX='0'>");
-            FileStream.WriteLine("<MoveTo IX='1'>");
-            FileStream.WriteLine("<X F='GUARD(0.09842519685039369)'/>");
-            FileStream.WriteLine("<Y F='GUARD(0.09842519685039369)'/>");
-            FileStream.WriteLine("</MoveTo>");
+            Writer.WriteLine("</XForm1D>");
+            Writer.WriteLine("<Geom IX='0'>");
+            Writer.WriteLine("<MoveTo IX='1'>");
+            Writer.WriteLine("<X F='GUARD(0.09842519685039369)'/>");
+            Writer.WriteLine("<Y F='GUARD(0.09842519685039369)'/>");
+            Writer.WriteLine("</MoveTo>");
             if (points.Length < 4)
-            {   FileStream.WriteLine("<LineTo IX='2'>");
-                FileStream.WriteLine("<X F='GUARD(Width-0.09842519685039369)'/>");
-                FileStream.WriteLine("<Y F='GUARD(Height-0.09842519685039369)'/>");
-                FileStream.WriteLine("</LineTo>");
+            {   Writer.WriteLine("<LineTo IX='2'>");
+                Writer.WriteLine("<X F='GUARD(Width-0.09842519685039369)'/>");
+                Writer.WriteLine("<Y F='GUARD(Height-0.09842519685039369)'/>");
+                Writer.WriteLine("</LineTo>");
             }
             else
             {   for (int i = 2; i < points.Length; i+=2)
-                {   FileStream.WriteLine("<LineTo IX='{0}'>", i);
-                    FileStream.WriteLine("<X>{0}</X>",
+                {   Writer.WriteLine("<LineTo IX='{0}'>", i);
+                    Writer.WriteLine("<X>{0}</X>",
                         ToMilimeters((int.Parse(points[i]) - int.Parse(points[0])) * 1.0, scale));
-                    FileStream.WriteLine("<Y>{0}</Y>",
+                    Writer.WriteLine("<Y>{0}</Y>",
                         ToMilimeters((int.Parse(points[1]) - int.Parse(points[i + 1])) * 1.0, scale));
-                    FileStream.WriteLine("</LineTo>");
+                    Writer.WriteLine("</LineTo>");
                 }
             }
-            FileStream.WriteLine("</Geom>");
-            FileStream.WriteLine("<Text>{0}</Text>", row["Name"]);
-            FileStream.WriteLine("</Shape>");
+            Writer.WriteLine("</Geom>");
+            Writer.WriteLine("<Text>{0}</Text>", row["Name"]);
+            Writer.WriteLine("</Shape>");
             counter++;
         }
-        FileStream.WriteLine("</Shapes>");
+        Writer.WriteLine("</Shapes>");
     }
     
     
     /// <summary>
     /// Экспортирует информацию о связях между фигурами.
     /// </summary>
-    /// <param name="FileStream">Выходной поток.</param>
+    /// <param name="Writer">Выходной поток.</param>
     /// <param name="RecordTypeName">Имя текущей сущности.</param>
-    private void ExportVisioConnections(StreamWriter FileStream, string RecordTypeName)
-    {   FileStream.WriteLine("<Connects>");
+    private void ExportVisioConnections(StreamWriter Writer, string RecordTypeName)
+    {   Writer.WriteLine("<Connects>");
         DataRow[] found;
         DataRow bs, es;
 
@@ -1154,87 +1154,87 @@ public class StateMachine2UMLExporter
                 continue;
             es = found[0];
 
-            FileStream.WriteLine(
+            Writer.WriteLine(
             "<Connect FromSheet='{0}' FromCell='BeginX' ToSheet='{1}' ToCell='Connections.X{2}'/>",
             row["ShapeID"],
             bs["ShapeID"],
             row["FromCell"]);
 
-            FileStream.WriteLine(
+            Writer.WriteLine(
             "<Connect FromSheet='{0}' FromCell='EndX' ToSheet='{1}' ToCell='Connections.X{2}'/>",
             row["ShapeID"],
             es["ShapeID"],
             row["ToCell"]);
         }
 
-        FileStream.WriteLine("</Connects>");
+        Writer.WriteLine("</Connects>");
     }
 
 
     /// <summary>
     /// Экспортирует информацию для StarUML.
     /// </summary>
-    /// <param name="FileStream">Выходной поток.</param>
+    /// <param name="Writer">Выходной поток.</param>
     /// <param name="ConnectionName">Имя соединения с ClearQuest.</param>
     /// <param name="SchemaName">Имя текущей схемы.</param>
     /// <param name="RecordTypeName">Имя текущей сущности.</param>
-    private void ExportToStarUML(StreamWriter FileStream, string ConnectionName, string SchemaName, string RecordTypeName)
+    private void ExportToStarUML(StreamWriter Writer, string ConnectionName, string SchemaName, string RecordTypeName)
     {   // Начало проекта
-        FileStream.WriteLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
-        FileStream.WriteLine("<XPD:PROJECT xmlns:XPD=\"http://www.staruml.com\" version=\"1\">");
-        FileStream.WriteLine("<XPD:HEADER>");
-        FileStream.WriteLine("<XPD:SUBUNITS>");
-        FileStream.WriteLine("</XPD:SUBUNITS>");
-        FileStream.WriteLine("<XPD:PROFILES>");
-        FileStream.WriteLine("</XPD:PROFILES>");
-        FileStream.WriteLine("</XPD:HEADER>");
-        FileStream.WriteLine("<XPD:BODY>");
-        FileStream.WriteLine("<XPD:OBJ name=\"DocumentElement\" type=\"UMLProject\" guid=\"YfYuAMXQPES59EjQBDOrkAAA\">");
-        FileStream.WriteLine("<XPD:ATTR name=\"Title\" type=\"string\">ClearQuest</XPD:ATTR>");
-        FileStream.WriteLine("<XPD:ATTR name=\"#OwnedElements\" type=\"integer\">1</XPD:ATTR>");
-        FileStream.WriteLine("<XPD:OBJ name=\"OwnedElements[0]\" type=\"UMLModel\" guid=\"QflVoNS+0U+qU0oNYh6d3wAA\">");
-        FileStream.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">{0}</XPD:ATTR>", ConnectionName);
-        FileStream.WriteLine("<XPD:REF name=\"Namespace\">YfYuAMXQPES59EjQBDOrkAAA</XPD:REF>");
-        FileStream.WriteLine("<XPD:ATTR name=\"#Behaviors\" type=\"integer\">1</XPD:ATTR>");
-        FileStream.WriteLine("<XPD:OBJ name=\"Behaviors[0]\" type=\"UMLActivityGraph\" guid=\"+l705nKo5kqNGJDK8iheAwAA\">");
-        FileStream.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">{0}</XPD:ATTR>", SchemaName);
-        FileStream.WriteLine("<XPD:REF name=\"Context\">QflVoNS+0U+qU0oNYh6d3wAA</XPD:REF>");
-        FileStream.WriteLine("<XPD:OBJ name=\"Top\" type=\"UMLCompositeState\" guid=\"8+M7ziTJt0GZcTt7AtCdtwAA\">");
-        FileStream.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">TOP</XPD:ATTR>");
-        FileStream.WriteLine("<XPD:REF name=\"StateMachine\">+l705nKo5kqNGJDK8iheAwAA</XPD:REF>");
+        Writer.WriteLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
+        Writer.WriteLine("<XPD:PROJECT xmlns:XPD=\"http://www.staruml.com\" version=\"1\">");
+        Writer.WriteLine("<XPD:HEADER>");
+        Writer.WriteLine("<XPD:SUBUNITS>");
+        Writer.WriteLine("</XPD:SUBUNITS>");
+        Writer.WriteLine("<XPD:PROFILES>");
+        Writer.WriteLine("</XPD:PROFILES>");
+        Writer.WriteLine("</XPD:HEADER>");
+        Writer.WriteLine("<XPD:BODY>");
+        Writer.WriteLine("<XPD:OBJ name=\"DocumentElement\" type=\"UMLProject\" guid=\"YfYuAMXQPES59EjQBDOrkAAA\">");
+        Writer.WriteLine("<XPD:ATTR name=\"Title\" type=\"string\">ClearQuest</XPD:ATTR>");
+        Writer.WriteLine("<XPD:ATTR name=\"#OwnedElements\" type=\"integer\">1</XPD:ATTR>");
+        Writer.WriteLine("<XPD:OBJ name=\"OwnedElements[0]\" type=\"UMLModel\" guid=\"QflVoNS+0U+qU0oNYh6d3wAA\">");
+        Writer.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">{0}</XPD:ATTR>", ConnectionName);
+        Writer.WriteLine("<XPD:REF name=\"Namespace\">YfYuAMXQPES59EjQBDOrkAAA</XPD:REF>");
+        Writer.WriteLine("<XPD:ATTR name=\"#Behaviors\" type=\"integer\">1</XPD:ATTR>");
+        Writer.WriteLine("<XPD:OBJ name=\"Behaviors[0]\" type=\"UMLActivityGraph\" guid=\"+l705nKo5kqNGJDK8iheAwAA\">");
+        Writer.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">{0}</XPD:ATTR>", SchemaName);
+        Writer.WriteLine("<XPD:REF name=\"Context\">QflVoNS+0U+qU0oNYh6d3wAA</XPD:REF>");
+        Writer.WriteLine("<XPD:OBJ name=\"Top\" type=\"UMLCompositeState\" guid=\"8+M7ziTJt0GZcTt7AtCdtwAA\">");
+        Writer.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">TOP</XPD:ATTR>");
+        Writer.WriteLine("<XPD:REF name=\"StateMachine\">+l705nKo5kqNGJDK8iheAwAA</XPD:REF>");
 
-        ExportUMLStates(FileStream, RecordTypeName);
+        ExportUMLStates(Writer, RecordTypeName);
 
-        FileStream.WriteLine("</XPD:OBJ>");
-        FileStream.WriteLine("<XPD:ATTR name=\"#OwnedDiagrams\" type=\"integer\">1</XPD:ATTR>");
-        FileStream.WriteLine("<XPD:OBJ name=\"OwnedDiagrams[0]\" type=\"UMLActivityDiagram\" guid=\"9OMgkk5CUkmpc5eP22qz1gAA\">");
-        FileStream.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">{0}</XPD:ATTR>", RecordTypeName);
-        FileStream.WriteLine("<XPD:REF name=\"DiagramOwner\">+l705nKo5kqNGJDK8iheAwAA</XPD:REF>");
-        FileStream.WriteLine("<XPD:OBJ name=\"DiagramView\" type=\"UMLActivityDiagramView\" guid=\"RLQ7BoTNBEG7M6Jrb2ds2gAA\">");
-        FileStream.WriteLine("<XPD:REF name=\"Diagram\">9OMgkk5CUkmpc5eP22qz1gAA</XPD:REF>");
+        Writer.WriteLine("</XPD:OBJ>");
+        Writer.WriteLine("<XPD:ATTR name=\"#OwnedDiagrams\" type=\"integer\">1</XPD:ATTR>");
+        Writer.WriteLine("<XPD:OBJ name=\"OwnedDiagrams[0]\" type=\"UMLActivityDiagram\" guid=\"9OMgkk5CUkmpc5eP22qz1gAA\">");
+        Writer.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">{0}</XPD:ATTR>", RecordTypeName);
+        Writer.WriteLine("<XPD:REF name=\"DiagramOwner\">+l705nKo5kqNGJDK8iheAwAA</XPD:REF>");
+        Writer.WriteLine("<XPD:OBJ name=\"DiagramView\" type=\"UMLActivityDiagramView\" guid=\"RLQ7BoTNBEG7M6Jrb2ds2gAA\">");
+        Writer.WriteLine("<XPD:REF name=\"Diagram\">9OMgkk5CUkmpc5eP22qz1gAA</XPD:REF>");
 
-        ExportUMLViews(FileStream, RecordTypeName);
+        ExportUMLViews(Writer, RecordTypeName);
 
-        FileStream.WriteLine("</XPD:OBJ>");
-        FileStream.WriteLine("</XPD:OBJ>");
+        Writer.WriteLine("</XPD:OBJ>");
+        Writer.WriteLine("</XPD:OBJ>");
 
-        ExportUMLFlows(FileStream, RecordTypeName);
+        ExportUMLFlows(Writer, RecordTypeName);
 
-        FileStream.WriteLine("</XPD:OBJ>");
-        FileStream.WriteLine("</XPD:OBJ>");
-        FileStream.WriteLine("</XPD:OBJ>");
-        FileStream.WriteLine("</XPD:BODY>");
-        FileStream.WriteLine("</XPD:PROJECT>");
+        Writer.WriteLine("</XPD:OBJ>");
+        Writer.WriteLine("</XPD:OBJ>");
+        Writer.WriteLine("</XPD:OBJ>");
+        Writer.WriteLine("</XPD:BODY>");
+        Writer.WriteLine("</XPD:PROJECT>");
     }
     
     /// <summary>
     /// Экспортирует состояния для StarUML.
     /// </summary>
-    /// <param name="FileStream">Выходной поток.</param>
+    /// <param name="Writer">Выходной поток.</param>
     /// <param name="RecordTypeName">Имя текущей сущности.</param>
-    private void ExportUMLStates(StreamWriter FileStream, string RecordTypeName)
+    private void ExportUMLStates(StreamWriter Writer, string RecordTypeName)
     {   DataRow[] rows = StateMachine.Tables["State"].Select("EntityName = '" + RecordTypeName + "'");
-		FileStream.WriteLine("<XPD:ATTR name=\"#Subvertices\" type=\"integer\">{0}</XPD:ATTR>",
+		Writer.WriteLine("<XPD:ATTR name=\"#Subvertices\" type=\"integer\">{0}</XPD:ATTR>",
 			rows.Length);
         DataRow row;
         string type;
@@ -1254,11 +1254,11 @@ public class StateMachine2UMLExporter
             // ShapeID is reused as the StarUML index; ExportUMLViews and ExportUMLFlows build
             // their references from it, so states must be exported first.
             row["ShapeID"] = i;
-            FileStream.WriteLine("<XPD:OBJ name=\"Subvertices[{0}]\" type=\"{1}\" guid=\"State{0}\">", i, type);
-            FileStream.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">{0}</XPD:ATTR>", row["Name"]);
+            Writer.WriteLine("<XPD:OBJ name=\"Subvertices[{0}]\" type=\"{1}\" guid=\"State{0}\">", i, type);
+            Writer.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">{0}</XPD:ATTR>", row["Name"]);
             if (type == "UMLPseudostate")
-                FileStream.WriteLine("<XPD:ATTR name=\"PseudostateKind\" type=\"UMLPseudostateKind\">pkInitial</XPD:ATTR>");
-            FileStream.WriteLine("</XPD:OBJ>");
+                Writer.WriteLine("<XPD:ATTR name=\"PseudostateKind\" type=\"UMLPseudostateKind\">pkInitial</XPD:ATTR>");
+            Writer.WriteLine("</XPD:OBJ>");
         }
     }
 
@@ -1266,12 +1266,12 @@ public class StateMachine2UMLExporter
     /// <summary>
     /// Экспортирует представления фигур для StarUML.
     /// </summary>
-    /// <param name="FileStream">Выходной поток.</param>
+    /// <param name="Writer">Выходной поток.</param>
     /// <param name="RecordTypeName">Имя текущей сущности.</param>
-    private void ExportUMLViews(StreamWriter FileStream, string RecordTypeName)
+    private void ExportUMLViews(StreamWriter Writer, string RecordTypeName)
     {   DataRow[] rows = StateMachine.Tables["State"].Select("EntityName = '" + RecordTypeName + "'");
         DataRow[] Flows = Array.FindAll(StateMachine.Tables["Flow"].Select("EntityName = '" + RecordTypeName + "'"), FlowHasStates);
-        FileStream.WriteLine("<XPD:ATTR name=\"#OwnedViews\" type=\"integer\">{0}</XPD:ATTR>",
+        Writer.WriteLine("<XPD:ATTR name=\"#OwnedViews\" type=\"integer\">{0}</XPD:ATTR>",
             (rows.Length + Flows.Length));
         DataRow row, SourceState, TargetState;
         DataRow[] found;
@@ -1289,28 +1289,28 @@ public class StateMachine2UMLExporter
                 type = "UMLActionState";
                 break;
             }
-            FileStream.WriteLine("<XPD:OBJ name=\"OwnedViews[{0}]\" type=\"{1}View\" guid=\"State{2}View\">", 
+            Writer.WriteLine("<XPD:OBJ name=\"OwnedViews[{0}]\" type=\"{1}View\" guid=\"State{2}View\">", 
                 i, type, row["ShapeID"]);
-            FileStream.WriteLine("<XPD:ATTR name=\"LineColor\" type=\"string\">clMaroon</XPD:ATTR>");
-            FileStream.WriteLine("<XPD:ATTR name=\"FillColor\" type=\"string\">$00B9FFFF</XPD:ATTR>");
-            FileStream.WriteLine("<XPD:ATTR name=\"Left\" type=\"integer\">{0}</XPD:ATTR>", row["Left"]);
-            FileStream.WriteLine("<XPD:ATTR name=\"Top\" type=\"integer\">{0}</XPD:ATTR>", row["Top"]);
-            FileStream.WriteLine("<XPD:ATTR name=\"Width\" type=\"integer\">{0}</XPD:ATTR>", row["Width"]);
-            FileStream.WriteLine("<XPD:ATTR name=\"Height\" type=\"integer\">{0}</XPD:ATTR>", row["Height"]);
-            FileStream.WriteLine("<XPD:REF name=\"Model\">State{0}</XPD:REF>", row["ShapeID"]);
+            Writer.WriteLine("<XPD:ATTR name=\"LineColor\" type=\"string\">clMaroon</XPD:ATTR>");
+            Writer.WriteLine("<XPD:ATTR name=\"FillColor\" type=\"string\">$00B9FFFF</XPD:ATTR>");
+            Writer.WriteLine("<XPD:ATTR name=\"Left\" type=\"integer\">{0}</XPD:ATTR>", row["Left"]);
+            Writer.WriteLine("<XPD:ATTR name=\"Top\" type=\"integer\">{0}</XPD:ATTR>", row["Top"]);
+            Writer.WriteLine("<XPD:ATTR name=\"Width\" type=\"integer\">{0}</XPD:ATTR>", row["Width"]);
+            Writer.WriteLine("<XPD:ATTR name=\"Height\" type=\"integer\">{0}</XPD:ATTR>", row["Height"]);
+            Writer.WriteLine("<XPD:REF name=\"Model\">State{0}</XPD:REF>", row["ShapeID"]);
             if (type == "UMLActionState")
-            {   FileStream.WriteLine("<XPD:OBJ name=\"NameCompartment\" type=\"UMLNameCompartmentView\" guid=\"State{0}NCV\">",
+            {   Writer.WriteLine("<XPD:OBJ name=\"NameCompartment\" type=\"UMLNameCompartmentView\" guid=\"State{0}NCV\">",
                     row["ShapeID"]);
-                FileStream.WriteLine("<XPD:OBJ name=\"NameLabel\" type=\"LabelView\" guid=\"State{0}NLV\">", row["ShapeID"]);
-                FileStream.WriteLine("<XPD:ATTR name=\"Text\" type=\"string\">{0}</XPD:ATTR>", row["Name"]);
-                FileStream.WriteLine("</XPD:OBJ>");
-                FileStream.WriteLine("<XPD:OBJ name=\"StereotypeLabel\" type=\"LabelView\" guid=\"State{0}SLV\">", 
+                Writer.WriteLine("<XPD:OBJ name=\"NameLabel\" type=\"LabelView\" guid=\"State{0}NLV\">", row["ShapeID"]);
+                Writer.WriteLine("<XPD:ATTR name=\"Text\" type=\"string\">{0}</XPD:ATTR>", row["Name"]);
+                Writer.WriteLine("</XPD:OBJ>");
+                Writer.WriteLine("<XPD:OBJ name=\"StereotypeLabel\" type=\"LabelView\" guid=\"State{0}SLV\">", 
                     row["ShapeID"]);
-                FileStream.WriteLine("<XPD:ATTR name=\"Visible\" type=\"boolean\">False</XPD:ATTR>");
-                FileStream.WriteLine("</XPD:OBJ>");
-                FileStream.WriteLine("</XPD:OBJ>");
+                Writer.WriteLine("<XPD:ATTR name=\"Visible\" type=\"boolean\">False</XPD:ATTR>");
+                Writer.WriteLine("</XPD:OBJ>");
+                Writer.WriteLine("</XPD:OBJ>");
             }
-            FileStream.WriteLine("</XPD:OBJ>");
+            Writer.WriteLine("</XPD:OBJ>");
         }
         for (int i = 0; i < Flows.Length; i++)
         {   row = Flows[i];
@@ -1327,26 +1327,26 @@ public class StateMachine2UMLExporter
             // Flow ShapeIDs are set here and read by ExportUMLFlows, so the views must be written
             // before the transitions.
             row["ShapeID"] = i;
-            FileStream.WriteLine("<XPD:OBJ name=\"OwnedViews[{0}]\" type=\"UMLTransitionView\" guid=\"Flow{1}View\">", 
+            Writer.WriteLine("<XPD:OBJ name=\"OwnedViews[{0}]\" type=\"UMLTransitionView\" guid=\"Flow{1}View\">", 
                 (i + rows.Length), row["ShapeID"]);
-            FileStream.WriteLine("<XPD:ATTR name=\"LineColor\" type=\"string\">clMaroon</XPD:ATTR>");
-            FileStream.WriteLine("<XPD:ATTR name=\"FillColor\" type=\"string\">$00B9FFFF</XPD:ATTR>");
-            FileStream.WriteLine("<XPD:ATTR name=\"Points\" type=\"Points\">{0}</XPD:ATTR>", 
+            Writer.WriteLine("<XPD:ATTR name=\"LineColor\" type=\"string\">clMaroon</XPD:ATTR>");
+            Writer.WriteLine("<XPD:ATTR name=\"FillColor\" type=\"string\">$00B9FFFF</XPD:ATTR>");
+            Writer.WriteLine("<XPD:ATTR name=\"Points\" type=\"Points\">{0}</XPD:ATTR>", 
                 ToStarUMLPoints(row["Points"].ToString()));
-            FileStream.WriteLine("<XPD:REF name=\"Model\">Flow{0}</XPD:REF>", row["ShapeID"]);
-            FileStream.WriteLine("<XPD:REF name=\"Head\">State{0}View</XPD:REF>", TargetState["ShapeID"]);
-            FileStream.WriteLine("<XPD:REF name=\"Tail\">State{0}View</XPD:REF>", SourceState["ShapeID"]);
-            FileStream.WriteLine("<XPD:OBJ name=\"NameLabel\" type=\"EdgeLabelView\" guid=\"Flow{0}NLV\">", 
+            Writer.WriteLine("<XPD:REF name=\"Model\">Flow{0}</XPD:REF>", row["ShapeID"]);
+            Writer.WriteLine("<XPD:REF name=\"Head\">State{0}View</XPD:REF>", TargetState["ShapeID"]);
+            Writer.WriteLine("<XPD:REF name=\"Tail\">State{0}View</XPD:REF>", SourceState["ShapeID"]);
+            Writer.WriteLine("<XPD:OBJ name=\"NameLabel\" type=\"EdgeLabelView\" guid=\"Flow{0}NLV\">", 
                 row["ShapeID"]);
-            FileStream.WriteLine("<XPD:ATTR name=\"Text\" type=\"string\">{0}</XPD:ATTR>", row["Name"]);
-            FileStream.WriteLine("<XPD:REF name=\"Model\">Flow{0}</XPD:REF>", row["ShapeID"]);
-            FileStream.WriteLine("</XPD:OBJ>");
-            FileStream.WriteLine("<XPD:OBJ name=\"StereotypeLabel\" type=\"EdgeLabelView\" guid=\"Flow{0}SLV\">", 
+            Writer.WriteLine("<XPD:ATTR name=\"Text\" type=\"string\">{0}</XPD:ATTR>", row["Name"]);
+            Writer.WriteLine("<XPD:REF name=\"Model\">Flow{0}</XPD:REF>", row["ShapeID"]);
+            Writer.WriteLine("</XPD:OBJ>");
+            Writer.WriteLine("<XPD:OBJ name=\"StereotypeLabel\" type=\"EdgeLabelView\" guid=\"Flow{0}SLV\">", 
                 row["ShapeID"]);
-            FileStream.WriteLine("<XPD:ATTR name=\"Visible\" type=\"boolean\">False</XPD:ATTR>");
-            FileStream.WriteLine("<XPD:REF name=\"Model\">Flow{0}</XPD:REF>", row["ShapeID"]);
-            FileStream.WriteLine("</XPD:OBJ>");
-            FileStream.WriteLine("</XPD:OBJ>");
+            Writer.WriteLine("<XPD:ATTR name=\"Visible\" type=\"boolean\">False</XPD:ATTR>");
+            Writer.WriteLine("<XPD:REF name=\"Model\">Flow{0}</XPD:REF>", row["ShapeID"]);
+            Writer.WriteLine("</XPD:OBJ>");
+            Writer.WriteLine("</XPD:OBJ>");
         }
     }
 
@@ -1386,11 +1386,11 @@ public class StateMachine2UMLExporter
     /// <summary>
     /// Экспортирует переходы для StarUML.
     /// </summary>
-    /// <param name="FileStream">Выходной поток.</param>
+    /// <param name="Writer">Выходной поток.</param>
     /// <param name="RecordTypeName">Имя текущей сущности.</param>
-    private void ExportUMLFlows(StreamWriter FileStream, string RecordTypeName)
+    private void ExportUMLFlows(StreamWriter Writer, string RecordTypeName)
     {   DataRow[] Flows = Array.FindAll(StateMachine.Tables["Flow"].Select("EntityName = '" + RecordTypeName + "'"), FlowHasStates);
-        FileStream.WriteLine("<XPD:ATTR name=\"#Transitions\" type=\"integer\">{0}</XPD:ATTR>", 
+        Writer.WriteLine("<XPD:ATTR name=\"#Transitions\" type=\"integer\">{0}</XPD:ATTR>", 
             Flows.Length);
         DataRow SourceState, TargetState, row;
         for (int i = 0; i < Flows.Length; i++)
@@ -1406,13 +1406,13 @@ public class StateMachine2UMLExporter
                 continue;
             TargetState = found[0];
 
-            FileStream.WriteLine("<XPD:OBJ name=\"Transitions[{0}]\" type=\"UMLTransition\" guid=\"Flow{1}\">",
+            Writer.WriteLine("<XPD:OBJ name=\"Transitions[{0}]\" type=\"UMLTransition\" guid=\"Flow{1}\">",
                 i, row["ShapeID"]);
-            FileStream.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">{0}</XPD:ATTR>", row["Name"]);
-            FileStream.WriteLine("<XPD:REF name=\"StateMachine\">+l705nKo5kqNGJDK8iheAwAA</XPD:REF>");
-            FileStream.WriteLine("<XPD:REF name=\"Source\">State{0}</XPD:REF>", SourceState["ShapeID"]);
-            FileStream.WriteLine("<XPD:REF name=\"Target\">State{0}</XPD:REF>", TargetState["ShapeID"]);
-            FileStream.WriteLine("</XPD:OBJ>");
+            Writer.WriteLine("<XPD:ATTR name=\"Name\" type=\"string\">{0}</XPD:ATTR>", row["Name"]);
+            Writer.WriteLine("<XPD:REF name=\"StateMachine\">+l705nKo5kqNGJDK8iheAwAA</XPD:REF>");
+            Writer.WriteLine("<XPD:REF name=\"Source\">State{0}</XPD:REF>", SourceState["ShapeID"]);
+            Writer.WriteLine("<XPD:REF name=\"Target\">State{0}</XPD:REF>", TargetState["ShapeID"]);
+            Writer.WriteLine("</XPD:OBJ>");
         }
     }
 
