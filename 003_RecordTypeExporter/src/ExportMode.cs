@@ -1,5 +1,3 @@
-using System.Windows.Forms;
-
 namespace RecordTypeExporter {
     /// <summary>
     /// Picks whether export creates a new record type or alters or replaces one.

@@ -443,7 +443,7 @@ namespace RecordTypeExporter
 								// error already holds any earlier messages from this call, but for
 								// a single page this reflects only that page's result. IsPageValid
 								// reads it back later without running the checks again.
-								page["Validated"] = error.Length == 0?true:false;
+								page["Validated"] = error.Length == 0;
 							}
 						}
 						else
@@ -510,7 +510,7 @@ namespace RecordTypeExporter
 							}
 							// The page-less diagram has no Page row to hold a result, so it is
 							// kept in this field for IsPageValid to return when PageID is empty.
-							NoPagesDiagramValid = error.Length == 0?true:false;
+							NoPagesDiagramValid = error.Length == 0;
 						}
 					}
 					catch (Exception e)

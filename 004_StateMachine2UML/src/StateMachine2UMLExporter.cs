@@ -1117,9 +1117,9 @@ public class StateMachine2UMLExporter
             {   for (int i = 2; i < points.Length; i+=2)
                 {   Writer.WriteLine("<LineTo IX='{0}'>", i);
                     Writer.WriteLine("<X>{0}</X>",
-                        ToMilimeters((int.Parse(points[i]) - int.Parse(points[0])) * 1.0, scale));
+                        ToMilimeters(int.Parse(points[i]) - int.Parse(points[0]), scale));
                     Writer.WriteLine("<Y>{0}</Y>",
-                        ToMilimeters((int.Parse(points[1]) - int.Parse(points[i + 1])) * 1.0, scale));
+                        ToMilimeters(int.Parse(points[1]) - int.Parse(points[i + 1]), scale));
                     Writer.WriteLine("</LineTo>");
                 }
             }
@@ -2483,7 +2483,7 @@ public class StateMachine2UMLExporter
 			// With a template, FileName is both read as the template and overwritten with the
 			// result.
 			if (Template)
-				word = i2w.FillTemplate((string)FileName);
+				word = i2w.FillTemplate(FileName);
 			else
 				word = i2w.CreateInfoDocument();
 			XmlWriterSettings settings = new XmlWriterSettings();
